@@ -36,6 +36,14 @@ public class GameTests
     }
 
     /// <summary>
+    /// Carries the ring from the start onto the first roll, touching it after 2 seconds: 3 stars.
+    /// </summary>
+    static void FirstRoll()
+    {
+        Play("down 200 260", "move 300 260", "wait 2", "move 370 255", "up", "wait 3");
+    }
+
+    /// <summary>
     /// Picks the ring at rest, drags it up off its roll and on to the same place on the next roll
     /// after the given seconds, and lets it go there for 3 seconds.
     /// </summary>
@@ -73,7 +81,7 @@ public class GameTests
     [Fact]
     public void StarCapComesFromTheGapSinceTheRingLeftARoll()
     {
-        Play("down 200 260", "move 300 260", "wait 2", "move 370 255", "up", "wait 3");
+        FirstRoll();
         Assert.Equal("3", ring.strScore.text);
         NextRoll(5);
         Assert.Equal("5", ring.strScore.text);
@@ -103,7 +111,7 @@ public class GameTests
     [Fact]
     public void FifthPassGivesALifeThatAFallBetweenRollsSpends()
     {
-        Play("down 200 260", "move 300 260", "wait 2", "move 370 255", "up", "wait 3");
+        FirstRoll();
         for (int roll = 2; roll <= 6; roll++)
         {
             NextRoll(0);
@@ -149,7 +157,7 @@ public class GameTests
     [Fact]
     public void BestScoreKeepsOnlyAHigherScore()
     {
-        Play("down 200 260", "move 300 260", "wait 2", "move 370 255", "up", "wait 3");
+        FirstRoll();
         Assert.Equal(3, PlayerPrefs.GetInt("scoreM"));
         Assert.Equal(2, PlayerPrefs.GetInt("timeM"));
         NextRoll(5);
@@ -158,7 +166,7 @@ public class GameTests
         Assert.True(time > 2);
 
         ring = Program.Build();
-        Play("down 200 260", "move 300 260", "wait 2", "move 370 255", "up", "wait 3");
+        FirstRoll();
         Assert.Equal(5, PlayerPrefs.GetInt("scoreM"));
         Assert.Equal(time, PlayerPrefs.GetInt("timeM"));
     }
