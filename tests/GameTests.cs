@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -129,7 +130,7 @@ public class GameTests
         Assert.False(ring.over.activeSelf);
         Assert.Equal(generator.zpos - 58, Ring.z, 3);
         Vector3 at = Camera.main.WorldToScreenPoint(Ring);
-        Play($"down {at.x} {at.y}", $"move {at.x + 20} {at.y + 5}");
+        Play(FormattableString.Invariant($"down {at.x} {at.y}"), FormattableString.Invariant($"move {at.x + 20} {at.y + 5}"));
         Assert.Equal(generator.zpos - 56, Ring.z, 3);
         Play("wait 3");
         Assert.False(ring.sad.activeSelf);
