@@ -34,6 +34,7 @@ public class MediumRing : MonoBehaviour
     float d;
     bool collide = false;
     bool cax = false, g = false, down = false;
+    bool ended = false;
     int calTime, prevTime, curTime;
 
     public GameObject[] inGameMenuStars;
@@ -129,6 +130,7 @@ public class MediumRing : MonoBehaviour
             {
                 isMouseDragging = true;
                 isTouchDragging = true;
+                ended = false;
                 positionOfScreen = Camera.main.WorldToScreenPoint(getTarget.transform.position);
                 offsetValue = getTarget.transform.position - Camera.main.ScreenToWorldPoint(new Vector3(Input.mousePosition.x, Input.mousePosition.y, positionOfScreen.z));
             }
@@ -218,9 +220,9 @@ public class MediumRing : MonoBehaviour
                 else
                     getTarget.transform.position = newPosition;
             }
-            else
+            else if (!ended)
             {
-                // This branch ends the round without checking j.
+                // This branch ends the round without checking j; ended keeps it to once a drag.
                 if (mAudioSource != null && Beep_Sound != null)
                 {
                     mAudioSource.PlayOneShot(Beep_Sound);
@@ -233,6 +235,7 @@ public class MediumRing : MonoBehaviour
                 timergo = false;
                 // After 2 seconds the particle and over screen are hidden and retry is shown.
                 StartCoroutine(MyCoroutine(2f));
+                ended = true;
             }
         }
         else
@@ -319,6 +322,8 @@ public class MediumRing : MonoBehaviour
                         go.SetActive(false);
                         timergo = false;
                         StartCoroutine(MyCoroutine(2f));
+                        // As above, down stops this branch from repeating.
+                        down = true;
                     }
                 }
             }
@@ -369,7 +374,7 @@ public class MediumRing : MonoBehaviour
                     else
                         getTarget.transform.position = newposi;
                 }
-                else
+                else if (!ended)
                 {
                     if (mAudioSource != null && Beep_Sound != null)
                     {
@@ -382,6 +387,7 @@ public class MediumRing : MonoBehaviour
                     go.SetActive(false);
                     timergo = false;
                     StartCoroutine(MyCoroutine(2f));
+                    ended = true;
                 }
             }
         }
@@ -412,6 +418,7 @@ public class MediumRing : MonoBehaviour
             over.SetActive(false);
             retry.SetActive(true);
             mAudioSource.Stop();
+            yield break;
         }
     }
     /// <summary>

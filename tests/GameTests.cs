@@ -55,6 +55,11 @@ public class GameTests
 
     Vector3 Ring => ring.transform.position;
 
+    /// <summary>
+    /// A round's end beeps once, in the frame that it starts its one retry coroutine.
+    /// </summary>
+    int Beeps() => screen.ToString().Split("sound beep").Length - 1;
+
     [Fact]
     public void MouseDragFollowsThePointerAndLeavingTheBandEndsTheRound()
     {
@@ -66,6 +71,7 @@ public class GameTests
         Assert.False(ring.retry.activeSelf);
         Play("wait 2");
         Assert.True(ring.retry.activeSelf);
+        Assert.Equal(1, Beeps());
     }
 
     [Fact]
@@ -148,6 +154,9 @@ public class GameTests
         Play("wait 2");
         Assert.True(ring.retry.activeSelf);
         Assert.Equal(minutes, timer1.minutes);
+        Play("down 300 254", "wait 1.5");
+        Assert.True(ring.over.activeSelf);
+        Assert.Equal(2, Beeps());
 
         ring = Program.Build();
         Play("down 200 260", "move -10 260", "move -50 260");
