@@ -467,6 +467,7 @@ public class MediumRing : MonoBehaviour
         {
             yield return new WaitForSeconds(3f);
             emoji.SetActive(false);
+            yield break;
         }
     }
     void StoreScore()
