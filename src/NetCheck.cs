@@ -19,16 +19,18 @@ public class NetCheck : MonoBehaviour
     /// </summary>
     IEnumerator checkInternetConnection(Action<bool> action)
     {
-        WWW www = new WWW("http://google.com");
-        yield return www;
-        if (www.error != null)
+        using (WWW www = new WWW("http://google.com"))
         {
-            action(false);
-        }
-        else
-        {
-            action(true);
-            adstart = true;
+            yield return www;
+            if (www.error != null)
+            {
+                action(false);
+            }
+            else
+            {
+                action(true);
+                adstart = true;
+            }
         }
     }
 }

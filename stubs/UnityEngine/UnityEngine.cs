@@ -267,7 +267,7 @@ namespace UnityEngine
     /// A real HTTP GET, sent where .NET's proxy setting (http_proxy) sends it; error is null on a
     /// 2xx answer, else the status or the failure's message.
     /// </summary>
-    public class WWW
+    public class WWW : IDisposable
     {
         readonly Task<string> request;
 
@@ -278,6 +278,13 @@ namespace UnityEngine
 
         internal bool isDone => request.IsCompleted;
         public string error => request.Result;
+
+        /// <summary>
+        /// Nothing to release here: each request's client is disposed when it ends.
+        /// </summary>
+        public void Dispose()
+        {
+        }
 
         static async Task<string> Get(string url)
         {
