@@ -16,8 +16,8 @@ public class MediumRing : MonoBehaviour
     private Vector3 positionOfScreen;
     public static bool timergo = false;
     public Text life_no;
-    private int num = 0;
-    private int j = 0;
+    private int passes = 0;
+    private int lives = 0;
     public GameObject wire;
     public GameObject over;
     public GameObject timer;
@@ -31,9 +31,9 @@ public class MediumRing : MonoBehaviour
     private Camera mainCam;
     float newdistance;
     float distance;
-    float d;
+    float passLimit;
     bool collide = false;
-    bool cax = false, g = false, down = false;
+    bool starTimerStarted = false, lifeGiven = false, down = false;
     bool ended = false;
     int calTime, prevTime, curTime;
 
@@ -71,15 +71,15 @@ public class MediumRing : MonoBehaviour
             // The first contact only sets first and counts no pass.
             if (mAudioSource != null && target_Sound != null && first)
             {
-                // Ringscore lets num rise once per pass; it is cleared when that pass pays out
+                // Ringscore lets passes rise once per pass; it is cleared when that pass pays out
                 // stars.
                 if (!Ringscore)
                 {
-                    num++;
+                    passes++;
                     Ringscore = true;
                 }
-                // Plays on every contact while num stays a multiple of five.
-                if (num % 5 == 0)
+                // Plays on every contact while passes stays a multiple of five.
+                if (passes % 5 == 0)
                 {
                     mAudioSource.PlayOneShot(target_Sound);
                 }
@@ -151,23 +151,23 @@ public class MediumRing : MonoBehaviour
                 StartCoroutine(imgGone(sad));
                 down = false;
             }
-            // The g latch grants one life per multiple of five; it re-arms only once num moves off
-            // that multiple.
-            if (num % 5 == 0 && num > 0)
+            // The lifeGiven latch grants one life per multiple of five; it re-arms only once passes
+            // moves off that multiple.
+            if (passes % 5 == 0 && passes > 0)
             {
-                if (!g)
+                if (!lifeGiven)
                 {
                     happy.SetActive(true);
                     StartCoroutine(imgGone(happy));
                     anim.SetTrigger("shake");
-                    j++;
-                    life_no.text = j + "";
-                    g = true;
+                    lives++;
+                    life_no.text = lives + "";
+                    lifeGiven = true;
                 }
             }
             else
             {
-                g = false;
+                lifeGiven = false;
             }
 
             Vector3 trackPosition = new Vector3(Input.mousePosition.x, Input.mousePosition.y, positionOfScreen.z);
@@ -222,7 +222,7 @@ public class MediumRing : MonoBehaviour
             }
             else if (!ended)
             {
-                // This branch ends the round without checking j; ended keeps it to once a drag.
+                // This branch ends the round without checking lives; ended keeps it to once a drag.
                 if (mAudioSource != null && Beep_Sound != null)
                 {
                     mAudioSource.PlayOneShot(Beep_Sound);
@@ -234,7 +234,7 @@ public class MediumRing : MonoBehaviour
                 go.SetActive(false);
                 timergo = false;
                 // After 2 seconds the particle and over screen are hidden and retry is shown.
-                StartCoroutine(MyCoroutine(2f));
+                StartCoroutine(showRetry(2f));
                 ended = true;
             }
         }
@@ -251,10 +251,11 @@ public class MediumRing : MonoBehaviour
                 }
                 else if (collide)
                 {
-                    // With newdistance -19, d is 20, so a pass counts while -20 < distance < 19.
+                    // With newdistance -19, passLimit is 20, so a pass counts while
+                    // -20 < distance < 19.
                     distance = wire.transform.position.z - getTarget.transform.position.z;
-                    d = -newdistance + 1;
-                    if (distance < -newdistance && distance > -d)
+                    passLimit = -newdistance + 1;
+                    if (distance < -newdistance && distance > -passLimit)
                     {
                         // starcheck pays once per pass; it re-arms after the ring's z passes
                         // obstacle by 37.
@@ -274,13 +275,14 @@ public class MediumRing : MonoBehaviour
                         Vector3 newpos = new Vector3(30, 4, 20 - distance);
                         mainCam.transform.position = Vector3.Lerp(mainCam.transform.position, newpos, Time.deltaTime * speed);
                         // Moves the windows ahead: distance 5 gives newdistance -32.8, a pull-down
-                        // window of 32.8 < z < 34.8 and d of 33.8.
+                        // window of 32.8 < z < 34.8 and passLimit of 33.8.
                         newdistance = distance - 37.8f;
-                        // cax ensures the one-star-per-second coroutine is started only once.
-                        if (!cax)
+                        // starTimerStarted ensures the one-star-per-second coroutine is started
+                        // only once.
+                        if (!starTimerStarted)
                         {
                             StartCoroutine(startime());
-                            cax = true;
+                            starTimerStarted = true;
                         }
                     }
                 }
@@ -288,13 +290,13 @@ public class MediumRing : MonoBehaviour
                 {
                     // Released low and off the wire: spend a life if one is left, otherwise end
                     // the round.
-                    if (j > 0)
+                    if (lives > 0)
                     {
                         retry.SetActive(false);
                         mAudioSource.Stop();
                         hand.SetActive(false);
                         // Respawn point is 58 units behind generator.zpos, at y -0.6.
-                        float dsh = generator.zpos - 58;
+                        float respawnZ = generator.zpos - 58;
                         timer.SetActive(true);
                         sad.SetActive(true);
                         if (sad.activeSelf)
@@ -302,9 +304,9 @@ public class MediumRing : MonoBehaviour
                             over.SetActive(false);
                             hand.SetActive(false);
                         }
-                        getTarget.transform.position = new Vector3(getTarget.transform.position.x, -0.6f, dsh);
-                        j--;
-                        life_no.text = j + "";
+                        getTarget.transform.position = new Vector3(getTarget.transform.position.x, -0.6f, respawnZ);
+                        lives--;
+                        life_no.text = lives + "";
                         // down stops this branch from repeating and makes the next drag hide the
                         // sad face.
                         down = true;
@@ -321,7 +323,7 @@ public class MediumRing : MonoBehaviour
                         timer.SetActive(false);
                         go.SetActive(false);
                         timergo = false;
-                        StartCoroutine(MyCoroutine(2f));
+                        StartCoroutine(showRetry(2f));
                         // As above, down stops this branch from repeating.
                         down = true;
                     }
@@ -386,7 +388,7 @@ public class MediumRing : MonoBehaviour
                     timer.SetActive(false);
                     go.SetActive(false);
                     timergo = false;
-                    StartCoroutine(MyCoroutine(2f));
+                    StartCoroutine(showRetry(2f));
                     ended = true;
                 }
             }
@@ -409,7 +411,7 @@ public class MediumRing : MonoBehaviour
         }
         return target;
     }
-    IEnumerator MyCoroutine(float t)
+    IEnumerator showRetry(float t)
     {
         while (true)
         {
