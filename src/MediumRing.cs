@@ -447,7 +447,6 @@ public class MediumRing : MonoBehaviour
         for (int i = 0; i < MAXIMUM_STARS_COUNT; i++)
         {
             inGameMenuStars[i].SetActive(false);
-            inGameMenuStars[i].SetActive(false);
         }
     }
     IEnumerator startime()
